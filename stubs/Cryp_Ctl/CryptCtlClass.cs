@@ -171,11 +171,7 @@ namespace Cryp_Ctl
 
         public void ReadCert(int certNo)
         {
-            this.Run(() =>
-            {
-                CryptCtlClass.KeyNumber(certNo);
-                this.Result(Convert.ToBase64String(CryptCtlClass.CertOf(this.Opened()).GetEncoded()));
-            });
+            this.Run(() => this.Result(Convert.ToBase64String(this.OwnCert(certNo).GetEncoded())));
         }
 
         public object GetUserInfoFromCert(string strCert, int nCertInfoNo)
@@ -350,7 +346,7 @@ namespace Cryp_Ctl
         {
             this.Run(() =>
             {
-                X509Certificate cert = string.IsNullOrEmpty(strKeyInfo) ? this.CertOrOwn(dwKeySpec) : CryptCtlClass.ParseCert(strKeyInfo);
+                X509Certificate cert = string.IsNullOrEmpty(strKeyInfo) ? this.OwnCert(dwKeySpec) : CryptCtlClass.ParseCert(strKeyInfo);
                 this.Result(Convert.ToBase64String(CryptCtlClass.Rsa(strEncAlgid, true, cert.GetPublicKey(), CryptCtlClass.Bytes(strData, lenData))));
             });
         }
@@ -498,7 +494,7 @@ namespace Cryp_Ctl
             return string.IsNullOrEmpty(cert) ? CryptCtlClass.CertOf(this.Opened()) : CryptCtlClass.ParseCert(cert);
         }
 
-        private X509Certificate CertOrOwn(int keySpec)
+        private X509Certificate OwnCert(int keySpec)
         {
             CryptCtlClass.KeyNumber(keySpec);
             return CryptCtlClass.CertOf(this.Opened());
