@@ -22,7 +22,7 @@ namespace Example
                 {
                     return 1;
                 }
-                ctl.OpenDevice("", "", 1, args[0]);
+                ctl.OpenDeviceGetInfo("", "", 1, args[0]);
                 if (!Program.Step(ctl, "open"))
                 {
                     return 1;
