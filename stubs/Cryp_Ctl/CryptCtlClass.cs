@@ -299,8 +299,8 @@ namespace Cryp_Ctl
         {
             this.Run(() =>
             {
-                AsymmetricKeyParameter key = this.PrivateKey();
-                X509Certificate own = CryptCtlClass.CertOf(this.device);
+                X509Certificate own;
+                AsymmetricKeyParameter key = this.PrivateKey(out own);
                 CmsEnvelopedData enveloped = new CmsEnvelopedData(Convert.FromBase64String(Encoding.UTF8.GetString(CryptCtlClass.Bytes(strEnvelopedData, lenEnvelopedData))));
                 RecipientInformation mine = enveloped.GetRecipientInfos().GetFirstRecipient(new RecipientID { Issuer = own.IssuerDN, SerialNumber = own.SerialNumber });
                 if (mine == null)
@@ -356,7 +356,7 @@ namespace Cryp_Ctl
             this.Run(() =>
             {
                 CryptCtlClass.KeyNumber(dwKeySpec);
-                this.Result(Encoding.UTF8.GetString(CryptCtlClass.Rsa(strEncAlgid, false, this.PrivateKey(), Convert.FromBase64String(strEncedData))));
+                this.Result(Encoding.UTF8.GetString(CryptCtlClass.Rsa(strEncAlgid, false, this.PrivateKey(out _), Convert.FromBase64String(strEncedData))));
             });
         }
 
@@ -478,7 +478,7 @@ namespace Cryp_Ctl
             this.pinVerified = true;
         }
 
-        private AsymmetricKeyParameter PrivateKey()
+        private AsymmetricKeyParameter PrivateKey(out X509Certificate cert)
         {
             string name = this.Opened();
             if (!this.pinVerified)
@@ -486,7 +486,9 @@ namespace Cryp_Ctl
                 throw CryptCtlClass.Fail("the PIN is not verified");
             }
             string alias;
-            return CryptCtlClass.Load(name, out alias).GetKey(alias).Key;
+            Pkcs12Store store = CryptCtlClass.Load(name, out alias);
+            cert = store.GetCertificate(alias).Certificate;
+            return store.GetKey(alias).Key;
         }
 
         private X509Certificate CertOrOwn(string cert)
@@ -502,8 +504,8 @@ namespace Cryp_Ctl
 
         private CmsSignedData Sign(byte[] data, string digest, string time, bool inside)
         {
-            AsymmetricKeyParameter key = this.PrivateKey();
-            X509Certificate cert = CryptCtlClass.CertOf(this.device);
+            X509Certificate cert;
+            AsymmetricKeyParameter key = this.PrivateKey(out cert);
             DerObjectIdentifier digestId = DigestUtilities.GetObjectIdentifier(string.IsNullOrEmpty(digest) ? "SHA1" : digest);
             if (digestId == null)
             {
