@@ -145,10 +145,9 @@ namespace AxCryp_Ctl
             paramsArray[1] = "";
             paramsArray[2] = 1;
             paramsArray[3] = "";
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("OpenDeviceGetInfo");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void OpenDeviceGetInfo(string strProvider,string strContainer,int nProvType,string passwd)
@@ -171,10 +170,9 @@ namespace AxCryp_Ctl
             paramsArray[1] = "";
             paramsArray[2] = 1;
             paramsArray[3] = "";
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("OpenDevice");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void OpenDevice(string strProvider,string strContainer,int nProvType,string passwd)
@@ -326,10 +324,9 @@ namespace AxCryp_Ctl
             paramsArray[2] = strSignAlgId;
             paramsArray[3] = "";
             paramsArray[4] = 0;
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("SignData");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void SignData(string strData,int lenData,string strSignAlgId,string strTime,ref int flags)
@@ -352,10 +349,9 @@ namespace AxCryp_Ctl
             paramsArray[1] = strSignAlgId;
             paramsArray[2] = "";
             paramsArray[3] = 0;
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("SignFile");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void SignFile(string strFileName,string strSignAlgId,string strTime,ref int flags)
@@ -378,10 +374,9 @@ namespace AxCryp_Ctl
             paramsArray[1] = strSrcData;
             paramsArray[2] = lenSrcData;
             paramsArray[3] = "";
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("VerifySign");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void VerifySign(string strSignedData,string strSrcData,int lenSrcData,string strCert)
@@ -403,10 +398,9 @@ namespace AxCryp_Ctl
             paramsArray[0] = strSignedData;
             paramsArray[1] = strFileName;
             paramsArray[2] = "";
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("VerifySignFile");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void VerifySignFile(string strSignedData,object strFileName,string strCert)
@@ -468,10 +462,9 @@ namespace AxCryp_Ctl
             paramsArray[4] = "";
             paramsArray[5] = "";
             paramsArray[6] = 0;
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("EnvelopData");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void EnvelopData(string strData,int lenData,string strEncAlgid,string strRecipientCert,string strSignAlgId,string strTime,int flags)
@@ -493,10 +486,9 @@ namespace AxCryp_Ctl
             paramsArray[0] = strEnvelopedData;
             paramsArray[1] = lenEnvelopedData;
             paramsArray[2] = "";
-            object[] varsOfDefaultValues = paramsArray;
             System.Type type = typeof(Cryp_Ctl._CryptCtl);
             System.Reflection.MethodInfo methodInfo = type.GetMethod("UnenvelopData");
-            methodInfo.Invoke((object)(this.ocx), varsOfDefaultValues);
+            methodInfo.Invoke(this.ocx, paramsArray);
         }
 
         public virtual void UnenvelopData(string strEnvelopedData,int lenEnvelopedData,string strSignerCert)
