@@ -111,8 +111,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetReaderList", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int ret = this.ocx.GetReaderList(35,1);
-            return ret;
+            return this.ocx.GetReaderList(35,1);
         }
 
         public virtual int GetReaderList(int cDivided,int bPresent)
@@ -121,8 +120,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetReaderList", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int ret = this.ocx.GetReaderList(cDivided,bPresent);
-            return ret;
+            return this.ocx.GetReaderList(cDivided,bPresent);
         }
 
         public virtual void GetUserInfo()
@@ -199,8 +197,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("IsDeviceOpened", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int ret = this.ocx.IsDeviceOpened();
-            return ret;
+            return this.ocx.IsDeviceOpened();
         }
 
         public virtual int GetDeviceStatus()
@@ -209,8 +206,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetDeviceStatus", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int ret = this.ocx.GetDeviceStatus();
-            return ret;
+            return this.ocx.GetDeviceStatus();
         }
 
         public virtual void SetPin(string strPwd)
@@ -569,8 +565,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetProvType", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object ret = this.ocx.GetProvType();
-            return ret;
+            return this.ocx.GetProvType();
         }
 
         public virtual void ChangePinEx()
@@ -588,8 +583,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetUserInfoFromCert", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object ret = this.ocx.GetUserInfoFromCert(strCert,nCertInfoNo);
-            return ret;
+            return this.ocx.GetUserInfoFromCert(strCert,nCertInfoNo);
         }
 
         public virtual int GetUserList()
@@ -598,8 +592,7 @@ namespace AxCryp_Ctl
             {
                 throw new System.Windows.Forms.AxHost.InvalidActiveXStateException("GetUserList", System.Windows.Forms.AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            int ret = this.ocx.GetUserList();
-            return ret;
+            return this.ocx.GetUserList();
         }
 
         protected override void CreateSink()
