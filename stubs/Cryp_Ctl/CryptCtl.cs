@@ -1,4 +1,4 @@
-// Stand-in for the control's type library Cryp_Ctl (see shared/STANDIN.md, part 1): the ActiveX
+// Stand-in for the control's type library Cryp_Ctl: the ActiveX
 // control is not on this machine, so its interfaces are declared here with exactly the members
 // that AxCryp_Ctl.AxCryptCtl calls, in the form it calls them.
 namespace Cryp_Ctl

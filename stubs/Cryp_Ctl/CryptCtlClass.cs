@@ -1,4 +1,4 @@
-// Stand-in for the crypto ActiveX control and its USB key (see shared/STANDIN.md, parts 3 and 4):
+// Stand-in for the crypto ActiveX control and its USB key:
 // a key is NAME.pfx with NAME.pin (and NAME.dat) in the devices folder, and the crypto is done
 // with BouncyCastle. Every member reports a failure in ErrCode/ErrMsg instead of throwing.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the ActiveX container's part (see shared/STANDIN.md, part 2): Mono's AxHost creates
+// Stand-in for the ActiveX container's part: Mono's AxHost creates
 // no ActiveX control, so this hands a control object to an AxHost the way the container does on
 // Windows when the control's window is made.
 using System;
